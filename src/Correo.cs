@@ -35,7 +35,7 @@ namespace IxroNia.Fw.Net
             try
             {
                 // Throws if either address is null, empty or malformed.
-                var mailMessage = new MailMessage(MailAdressFrom, mailDestinatario);
+                using var mailMessage = new MailMessage(MailAdressFrom, mailDestinatario);
 
                 mailMessage.Subject = asunto;
                 mailMessage.Body = cuerpo;
@@ -50,7 +50,7 @@ namespace IxroNia.Fw.Net
                     }
                 }
                 var credenciales = new System.Net.NetworkCredential(Usuario, Contrasenia);
-                var smtpClient = new System.Net.Mail.SmtpClient()
+                using var smtpClient = new System.Net.Mail.SmtpClient()
                 {
                     Port = SmtpPort,
                     DeliveryMethod = System.Net.Mail.SmtpDeliveryMethod.Network,

@@ -33,6 +33,7 @@ namespace IxroNia.Fw.Tests
 
             NuevoCorreo(servidor).Enviar("para@example.com", "Asunto", cuerpo, cuerpoHTML, cantidadAdjuntos > 0 ? adjuntos : null);
 
+            adjuntos.ForEach(ruta => File.Open(ruta, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose());
             var recibido = Assert.Single(servidor.ReceivedEmail);
             var mensaje = MimeMessage.Load(new MemoryStream(Encoding.UTF8.GetBytes(recibido.Data)));
             Assert.Equal("de@example.com", recibido.FromAddress.Address);
